@@ -25,10 +25,15 @@ namespace AppServer
             return Convert.ToString(value);
         }
 
+        static void Print(string operation, params object[] args)
+        {
+            Console.WriteLine(operation + "(" + string.Join(", ", args.Select(Show)) + ")");
+        }
+
         /// <summary>Prints the call, then refuses it in a session that has not logged in.</summary>
         void Receive(string operation, params object[] args)
         {
-            Console.WriteLine(operation + "(" + string.Join(", ", args.Select(Show)) + ")");
+            Print(operation, args);
             if (!loggedIn)
                 throw new FaultException(operation + ": the session has not logged in");
         }
@@ -42,7 +47,7 @@ namespace AppServer
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Console.WriteLine("ProgramLogin(" + Show(pDataIN) + ")");
+            Print("ProgramLogin", (object)pDataIN);
             string user = pDataIN != null && pDataIN.Length > 0 ? Convert.ToString(pDataIN[0]) : "";
             string password = pDataIN != null && pDataIN.Length > 1 ? Convert.ToString(pDataIN[1]) : "";
             if (user == "" || password == "")
@@ -59,13 +64,13 @@ namespace AppServer
 
         public void AsignaEmpresa(object[] pDataIN)
         {
-            Receive("AsignaEmpresa", pDataIN);
+            Receive("AsignaEmpresa", (object)pDataIN);
             company = pDataIN[0];
         }
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Receive("EjecutarSQL", pDataIN);
+            Receive("EjecutarSQL", (object)pDataIN);
             string statement = Convert.ToString(pDataIN[0]);
             if (statement == "")
             {
@@ -80,7 +85,7 @@ namespace AppServer
 
         public int Generic(object[] pDataIN, out object[] pDataOUT)
         {
-            Receive("Generic", pDataIN);
+            Receive("Generic", (object)pDataIN);
             pDataOUT = pDataIN;
             return pDataIN.Length;
         }
@@ -98,7 +103,7 @@ namespace AppServer
 
         public int GenerarRMT(object[] pDataIN)
         {
-            Receive("GenerarRMT", pDataIN);
+            Receive("GenerarRMT", (object)pDataIN);
             return pDataIN.Length;
         }
 
