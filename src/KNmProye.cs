@@ -62,13 +62,13 @@ namespace KNmProyeBD
 
         /// <summary>
         /// Reconnects using the last address values and the last login input. Set_Appserver and
-        /// ProgramLogin must each have run once. A login result of 1 counts as failure, and its
-        /// error text is thrown to the client.
+        /// ProgramLogin must each have run once. A login result of 1, or a connection error that
+        /// ProgramLogin reports as text, counts as failure, and its error text is thrown to the client.
         /// </summary>
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
-            if (1 == ProgramLogin(g_data_in, out g_data_out, out g_Txterror))
+            if (1 == ProgramLogin(g_data_in, out g_data_out, out g_Txterror) || !string.IsNullOrEmpty(g_Txterror))
             {
                 throw new COMException(g_Txterror);
             }
@@ -104,9 +104,8 @@ namespace KNmProyeBD
             }
             catch (TimeoutException ex)
             {
-                InicializaServer();
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return (result == null ? DBNull.Value : result);
+                // The server may already have applied the delta, so a timeout is not retried.
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -323,12 +322,14 @@ namespace KNmProyeBD
         #region IKNmProye Members
         /// <summary>
         /// The two values are kept so InicializaServer can rebuild the channel after a connection
-        /// failure. Each call replaces the previous channel without closing it.
+        /// failure. Each call aborts the previous channel before replacing it.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (this.com != null)
+                ((IClientChannel)this.com).Abort();
             this.com = new ServiceWrapper<IProyeWcfService>(valueA, valueB).Channel;
         }
 
@@ -557,8 +558,8 @@ namespace KNmProyeBD
             }
             catch (CommunicationException ex)
             {
-                // EjecutarSQL retries once on both connection loss and timeout, after logging in
-                // again with the stored credentials.
+                // EjecutarSQL retries once on connection loss, after logging in again with the
+                // stored credentials.
                 InicializaServer();
                 object[] arrDataIN = (object[])pDataIN;
                 object[] rDataOut;
@@ -568,12 +569,8 @@ namespace KNmProyeBD
             }
             catch (TimeoutException ex)
             {
-                InicializaServer();
-                object[] arrDataIN = (object[])pDataIN;
-                object[] rDataOut;
-                int result = this.com.EjecutarSQL(arrDataIN, out rDataOut, out pStError);
-                pDataOUT = rDataOut;
-                return result;
+                // The server may already have run the statement, so a timeout is not retried.
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -226,4 +226,24 @@ public class ReconnectTests
             Assert.True(server.Printed("ProgramLogin({ ana, secreto })"));
         }
     }
+
+    [Fact]
+    public void WritesAreNotSubmittedAgainAfterTimeout()
+    {
+        using (AppServerProcess server = new AppServerProcess())
+        using (KNmProye updates = server.Connect())
+        using (KNmProye statements = server.Connect())
+        {
+            server.Dispose();
+            server.Start();
+            int errorCount;
+            object ownerData = null, dataOut;
+            string error;
+            COMException ex = Assert.Throws<COMException>(() => updates.AS_ApplyUpdates("EMPLEADOS", Encoding.UTF8.GetBytes("delta"), 0, out errorCount, ref ownerData));
+            Assert.Equal("System.TimeoutExceptionEl tiempo de inactividad ha sido superado, por favor ingrese nuevamente", ex.Message);
+            ex = Assert.Throws<COMException>(() => statements.EjecutarSQL(new object[] { "UPDATE EMPLEADOS SET ACTIVO = 1" }, out dataOut, out error));
+            Assert.Equal("System.TimeoutException  El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", ex.Message);
+            Assert.False(server.Printed("AS_ApplyUpdates") || server.Printed("EjecutarSQL"));
+        }
+    }
 }
