@@ -16,7 +16,7 @@ namespace KNmProyeBD
     [Guid("F415BE60-83D8-46F1-BFCE-A83E8E25B5AB")]
     public interface IKNmProye
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError);
         int Generic(Object pDataIN, out Object pDataOUT);
 
@@ -57,8 +57,8 @@ namespace KNmProyeBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         /// <summary>
         /// Reconnects using the last address values and the last login input. Set_Appserver and
@@ -67,7 +67,7 @@ namespace KNmProyeBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (1 == ProgramLogin(g_data_in, out g_data_out, out g_Txterror) || !string.IsNullOrEmpty(g_Txterror))
             {
                 throw new COMException(g_Txterror);
@@ -324,13 +324,13 @@ namespace KNmProyeBD
         /// The two values are kept so InicializaServer can rebuild the channel after a connection
         /// failure. Each call aborts the previous channel before replacing it.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             if (this.com != null)
                 ((IClientChannel)this.com).Abort();
-            this.com = new ServiceWrapper<IProyeWcfService>(valueA, valueB).Channel;
+            this.com = new ServiceWrapper<IProyeWcfService>(host, port).Channel;
         }
 
         public int ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError)
