@@ -184,8 +184,7 @@ namespace KNmProyeBD
 
             try
             {
-                object result = com.AS_DataRequest(ProviderName, arrData);
-                return result;
+                return com.AS_DataRequest(ProviderName, arrData);
             }
             catch (FaultException ex)
             {
@@ -194,8 +193,7 @@ namespace KNmProyeBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                object result = com.AS_DataRequest(ProviderName, arrData);
-                return result;
+                return com.AS_DataRequest(ProviderName, arrData);
             }
             catch (TimeoutException ex)
             {
@@ -212,8 +210,7 @@ namespace KNmProyeBD
         {
             try
             {
-                object result = com.AS_GetProviderNames();
-                return result;
+                return com.AS_GetProviderNames();
             }
             catch (FaultException ex)
             {
@@ -222,8 +219,7 @@ namespace KNmProyeBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                object result = com.AS_GetProviderNames();
-                return result;
+                return com.AS_GetProviderNames();
             }
             catch (TimeoutException ex)
             {
@@ -239,8 +235,7 @@ namespace KNmProyeBD
         {
             try
             {
-                object obj = com.AS_GetParams(ProviderName, ref OwnerData);
-                return obj;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -249,8 +244,7 @@ namespace KNmProyeBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                object obj = com.AS_GetParams(ProviderName, ref OwnerData);
-                return obj;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException ex)
             {
@@ -266,8 +260,7 @@ namespace KNmProyeBD
         {
             try
             {
-                object obj = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return obj;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -276,8 +269,7 @@ namespace KNmProyeBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                object obj = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return obj;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException ex)
             {
@@ -340,9 +332,8 @@ namespace KNmProyeBD
                 // The input is stored before the call, so a later reconnect replays it even when
                 // this login fails.
                 g_data_in = p_data_in;
-                object[] rData = (object[])p_data_in;
                 object[] pData;
-                int result = this.com.ProgramLogin(rData, out pData, out p_txtError);
+                int result = this.com.ProgramLogin((object[])p_data_in, out pData, out p_txtError);
                 p_data_out = pData;
                 return result;
             }
@@ -468,9 +459,8 @@ namespace KNmProyeBD
             {
                 // The cast is inside the try, so a non-array argument is reported as a
                 // COMException carrying the InvalidCastException type name.
-                object[] arrTipPrograma = (object[])pArrPrograma;
                 object[] rDataOUT;
-                com.BuscarPathProgramaArreglo(arrTipPrograma, pStParams, pStTipUsua, pStCodUsua, out rDataOUT);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out rDataOUT);
                 pDataOUT = rDataOUT;
             }
             catch (FaultException ex)
@@ -495,9 +485,7 @@ namespace KNmProyeBD
         {
             try
             {
-                object[] uData = (object[])pDataIN;
-                int result = this.com.GenerarRMT(uData);
-                return result;
+                return this.com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -521,8 +509,7 @@ namespace KNmProyeBD
         {
             try
             {
-                object[] arrayEmpre = (object[])pDataIN;
-                com.AsignaEmpresa(arrayEmpre);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -546,9 +533,8 @@ namespace KNmProyeBD
         {
             try
             {
-                object[] arrDataIN = (object[])pDataIN;
                 object[] rDataOut;
-                int result = this.com.EjecutarSQL(arrDataIN, out rDataOut, out pStError);
+                int result = this.com.EjecutarSQL((object[])pDataIN, out rDataOut, out pStError);
                 pDataOUT = rDataOut;
                 return result;
             }
@@ -561,9 +547,8 @@ namespace KNmProyeBD
                 // EjecutarSQL retries once on connection loss, after logging in again with the
                 // stored credentials.
                 InicializaServer();
-                object[] arrDataIN = (object[])pDataIN;
                 object[] rDataOut;
-                int result = this.com.EjecutarSQL(arrDataIN, out rDataOut, out pStError);
+                int result = this.com.EjecutarSQL((object[])pDataIN, out rDataOut, out pStError);
                 pDataOUT = rDataOut;
                 return result;
             }
